@@ -13,7 +13,7 @@ namespace C2CInstallerTests
     /// </summary>
     public class C2CInstallerTests : IDisposable
     {
-        private const string LogicDir = "/opt/cc/";
+        private const string LogicDir = "/opt/R&D cc/";
 
         private readonly string appData;
         private readonly string settingsPath;

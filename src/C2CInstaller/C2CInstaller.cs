@@ -53,8 +53,8 @@ namespace C2CInstaller
             //调用基类处理
             base.Install(savedState);
 
-            //读取安装路径作为配置文件的初始值
-            string defaultUpdateDir = Context.Parameters["LogicDir"];
+            //读取安装路径作为配置文件的初始值，转义后写入XML
+            string defaultUpdateDir = System.Security.SecurityElement.Escape(Context.Parameters["LogicDir"]);
  
             //自动更新设定内容
             string strAutoUpdaterSettingsContent =
